@@ -62,6 +62,7 @@ public class NewPayServer
             if (create.Items is not { Count: > 0 }) return Error(2, "В платеже нет позиций");
             var token = Guid.NewGuid().ToString("N");
             _payments[token] = Status.Created;
+            Console.WriteLine($"Payment {token} created: {create.Sum}");
             return new { code = 0, saleToken = token, qrKey = $"{request.Url.GetLeftPart(UriPartial.Authority)}/qr/{token}" };
         }
         if (path.Length is 2 or 3 && path[0] == "payments" && _payments.TryGetValue(path[1], out var status))

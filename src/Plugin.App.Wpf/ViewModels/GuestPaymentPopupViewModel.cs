@@ -1,0 +1,9 @@
+using Plugin.App.Wpf.Models;
+
+namespace Plugin.App.Wpf.ViewModels
+{
+    public class GuestPaymentPopupViewModel
+    {
+        public GuestPaymentPopupModel Model { get; set; }
+    }
+}
