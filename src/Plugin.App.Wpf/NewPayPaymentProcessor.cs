@@ -15,9 +15,15 @@ namespace Plugin.App.Wpf
     /// </summary>
     public class NewPayPaymentProcessor : IPaymentProcessor
     {
+        #region Properties
+
         public string PaymentSystemKey => "NewPay";
 
         public string PaymentSystemName => "NewPay (СБП)";
+
+        #endregion
+
+        #region Methods
 
         /// <summary>
         /// Ожидает оплату; при отмене выбрасывает <see cref="PaymentActionCancelledException"/>
@@ -46,5 +52,7 @@ namespace Plugin.App.Wpf
                 throw new PaymentActionCancelledException();
             }
         }
+
+        #endregion
     }
 }
