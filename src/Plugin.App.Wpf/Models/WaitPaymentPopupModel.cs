@@ -98,6 +98,8 @@ namespace Plugin.App.Wpf.Models
 
         private Window _guestPaymentPopupView;
 
+        private readonly object _paymentCompletedLock = new object();
+
 
         #endregion
 
@@ -300,7 +302,7 @@ namespace Plugin.App.Wpf.Models
                 CancelPaymentPreloaderVisibility = Visibility.Collapsed;
                 var osVersion = Environment.OSVersion.Version;
                 PluginContext.Logger.Information("[OS version] minor: {minor}, major: {major}", osVersion.Minor, osVersion.Major);
-                if (osVersion.Major < 6 || (osVersion.Major >= 6 && osVersion.Minor < 2))
+                if (osVersion.Major < 6 || (osVersion.Major == 6 && osVersion.Minor < 2))
                 {
                     //Windows 7
                     PopupText = "Автоматическая проверка платежа недоступна, используйте\n кнопку \"Проверить статус оплаты\"";
@@ -378,6 +380,14 @@ namespace Plugin.App.Wpf.Models
         /// </summary>
         public void OnPaymentCompleted()
         {
+            lock (_paymentCompletedLock)
+            {
+                if (IsPaid)
+                {
+                    return;
+                }
+                IsPaid = true;
+            }
             IsClosing = true;
             GuestPaymentView?.Dispatcher.Invoke(() =>
             {
@@ -444,9 +454,9 @@ namespace Plugin.App.Wpf.Models
                 {
                     PluginContext.Logger.Warning("Платеж отменен для заказа №{OrderNumber}", Order?.Number);
                     Operation?.AddNotificationMessage("Оплата через NewPay была отменена", "FpsPlugin", TimeSpan.FromSeconds(15));
+                    var currentSaleToken = _saleToken;
                     Task.Run(() =>
                         {
-                            var currentSaleToken = _saleToken;
                             PluginContext.PaymentRestClient.Cancel();
                             var newPayRequest = new Plugin.App.Models.NewPayRequest()
                             {
