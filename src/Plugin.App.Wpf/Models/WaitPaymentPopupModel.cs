@@ -98,6 +98,9 @@ namespace Plugin.App.Wpf.Models
 
         private Window _guestPaymentPopupView;
 
+        /// <summary>
+        /// Блокировка повторного завершения оплаты
+        /// </summary>
         private readonly object _paymentCompletedLock = new object();
 
 
