@@ -409,7 +409,7 @@ namespace Plugin.App.Wpf.Models
         public void OnOfflinePaymentCompleted()
         {
             WaitPaymentPopupView.WindowState = WindowState.Minimized;
-            if (ViewManager.ShowYesNoPopup("", "Вы уверены\nчто хотите подтвердить оплату в ручном режиме?"))
+            if (ViewManager.ShowYesNoPopup("", "Вы уверены\nчто хотите подтвердить оплату в ручном режиме?") && !IsClosing)
             {
                 IsClosing = true;
                 GuestPaymentView?.Dispatcher.Invoke(() =>
